@@ -329,7 +329,7 @@ namespace SolleLor
 		 * confirmations or reactions on callbacks. @{see Dialog::DialogButtonHandler}
 		 * @memberof DialogManager
 		*/
-		public void ShowDialog (DialogType type, Dialog.DialogButtonHandler[] handlers = null)
+		public void ShowDialog (DialogType type, params Dialog.DialogButtonHandler[] handlers)
 		{
 			//Check other windows
 			if (_dialog != null)
