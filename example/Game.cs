@@ -30,7 +30,7 @@ namespace Example
 
         public bool Quit { get { return _quit || Engine.QuitRequested; } }
 
-        /// <summary>Runs one command and returns what it prints, the echoed command first.</summary>
+        /// <summary>Runs one command and returns what it prints.</summary>
         public string Do(string command)
         {
             string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -68,7 +68,7 @@ namespace Example
                     output = "commands: click NAME, key space|escape, swipe up|down|left|right, tap CELL, wait SECONDS, show, quit\n";
                     break;
             }
-            return "> " + command + "\n" + output + (Quit ? "quit\n" : string.Empty);
+            return output + (Quit ? "quit\n" : string.Empty);
         }
 
         private static IEnumerable<T> Visible<T>() where T : Component

@@ -11,5 +11,6 @@ Console.Write(game.Screen());
 string line;
 while (!game.Quit && (line = Console.ReadLine()) != null)
 {
+    Console.WriteLine("> " + line);
     Console.Write(game.Do(line));
 }
