@@ -15,8 +15,13 @@ namespace DG.Tweening
             return t;
         }
 
+        // Exact at both ends, unclamped between and beyond (eases that overshoot, incremental loops).
         private static float Lerp(float a, float b, float t)
         {
+            if (t == 0f)
+                return a;
+            if (t == 1f)
+                return b;
             return a + (b - a) * t;
         }
 

@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutCirc, InBack, OutBounce, OutElastic }
+    public enum Ease { InQuad, OutQuad, InOutQuad, OutCirc, InBack, OutBounce, OutElastic }
 
     public enum LoopType { Restart, Yoyo, Incremental }
 
@@ -220,11 +220,8 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear:
-                    return p;
                 case Ease.InQuad:
                     return p * p;
-                case Ease.Unset:
                 case Ease.OutQuad:
                     return p * (2f - p);
                 case Ease.InOutQuad:
