@@ -83,10 +83,21 @@ namespace Example
             return banner != null && ((RectTransform)banner.transform).anchoredPosition.y <= -280f;
         }
 
+        /// <summary>
+        /// Buttons that a tap can reach: while a window's dark background is shown, only the
+        /// windows' own buttons (under the DialogManager) are.
+        /// </summary>
+        private static IEnumerable<Button> Reachable()
+        {
+            DialogManager windows = DialogManager.Instance;
+            bool modal = windows != null && windows.GetComponentsInChildren<Image>().Any(i => i.name.StartsWith("darkBg"));
+            return Visible<Button>().Where(b => !modal || b.GetComponentInParent<DialogManager>() != null);
+        }
+
         /// <summary>Windows on top (created last) are searched first.</summary>
         private string Click(string name)
         {
-            Button button = Visible<Button>().Reverse().FirstOrDefault(b => b.name == name);
+            Button button = Reachable().Reverse().FirstOrDefault(b => b.name == name);
             string output = string.Empty;
             if (button == null) output = "no button " + name + " on screen\n";
             else if (!button.interactable) output = "button " + name + " is off\n";
@@ -134,7 +145,7 @@ namespace Example
                 string text = g is Text t ? t.text : g is TextMeshProUGUI p ? p.text : null;
                 if (!string.IsNullOrEmpty(text)) sb.AppendLine("  " + g.name + ": " + text.Replace("\n", " / "));
             }
-            sb.AppendLine("buttons: " + string.Join(", ", Visible<Button>().Select(b => b.name + (b.interactable ? " on" : " off"))));
+            sb.AppendLine("buttons: " + string.Join(", ", Reachable().Select(b => b.name + (b.interactable ? " on" : " off"))));
             sb.AppendLine("images: " + string.Join(", ", Visible<Image>().Where(i => i.sprite != null && i.color.a > 0.01f).Select(i => i.name + ": " + i.sprite.name)));
             Machine machine = Visible<Machine>().FirstOrDefault();
             if (machine != null)
@@ -145,6 +156,7 @@ namespace Example
                     sb.AppendLine("reels: " + string.Join(" ", Enumerable.Range(0, 5).Select(col => grid[col * 3 + row].ToString().PadLeft(2))));
                 }
             }
+            sb.AppendLine("lines: " + string.Join(", ", Visible<LineRenderer>().Select(l => (l.loop ? "frame " : "line ") + ColorHelper.ColorToHex(l.startColor))));
             sb.AppendLine("sounds: " + string.Join(", ", AudioSource.Played));
             AudioSource.Played.Clear();
             return sb.ToString();
