@@ -7,40 +7,32 @@ namespace SolleLor {
 /// </summary>
 public static class AdManager {
 
+	/// <summary>
+	/// Subscribed once for the whole run, so each completed video is credited exactly once.
+	/// </summary>
+	static AdManager()
+	{
+		Chartboost.didCompleteRewardedVideo += OnRewardedVideoComplete;
+	}
+
 	public static bool HasRewardedVideoToShow()
 	{
-		Subscribe();
 		return Chartboost.hasRewardedVideo(CBLocation.Default);
 	}
 
 	public static void CacheRewardedVideo()
 	{
-		Subscribe();
 		Chartboost.cacheRewardedVideo(CBLocation.Default);
 	}
 
 	public static void ShowRewardedVideo()
 	{
-		Subscribe();
 		Chartboost.showRewardedVideo(CBLocation.Default);
-	}
-
-	/// <summary>
-	/// Removing before adding keeps exactly one subscription however often this runs, and
-	/// restores it if the SDK's listeners were cleared.
-	/// </summary>
-	private static void Subscribe()
-	{
-		Chartboost.didCompleteRewardedVideo -= OnRewardedVideoComplete;
-		Chartboost.didCompleteRewardedVideo += OnRewardedVideoComplete;
 	}
 
 	private static void OnRewardedVideoComplete(CBLocation location, int reward)
 	{
-		if (ServerManager.Instance != null)
-		{
-			ServerManager.Instance.CompleteRewardedVideo(reward);
-		}
+		ServerManager.Instance.CompleteRewardedVideo(reward);
 	}
 }
 

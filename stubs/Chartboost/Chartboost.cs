@@ -90,13 +90,11 @@ namespace ChartboostSDK
             }
         }
 
-        /// <summary>Forgets cached videos, requests and subscribers (engine stand-in, on Engine.Reset).</summary>
+        /// <summary>Forgets cached videos and requests (engine stand-in, on Engine.Reset).</summary>
         internal static void Clear()
         {
             _caching.Clear();
             _ready.Clear();
-            didCacheRewardedVideo = null;
-            didCompleteRewardedVideo = null;
         }
     }
 }

@@ -58,7 +58,6 @@ namespace UnityEngine
         }
 
         public void SetPositions(Vector3[] positions) { System.Array.Copy(positions, _positions, System.Math.Min(positions.Length, _positions.Length)); }
-        public Vector3 GetPosition(int index) { return _positions[index]; }
     }
 
     public class Sprite : Object
@@ -85,7 +84,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute;
         public bool loop;
-        public float volume = 1f;
         public bool isPlaying { get; private set; }
 
         public void Play()
