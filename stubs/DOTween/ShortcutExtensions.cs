@@ -25,25 +25,21 @@ namespace DG.Tweening
             return a + (b - a) * t;
         }
 
-        private static float Snap(float v, bool snapping)
+        /// <summary>A tween of one float read from get when the tween starts and written through set.</summary>
+        private static Tweener Float(object target, float duration, float endValue, Func<float> get, Action<float> set)
         {
-            return snapping ? (float)Math.Round(v) : v;
+            return Make(target, duration, () =>
+            {
+                float from = get();
+                return t => set(Lerp(from, endValue, t));
+            });
         }
 
         // Graphic (UI Image, Text, TextMeshProUGUI)
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.color.a;
-                return t =>
-                {
-                    Color c = target.color;
-                    c.a = Lerp(from, endValue, t);
-                    target.color = c;
-                };
-            });
+            return Float(target, duration, endValue, () => target.color.a, a => { Color c = target.color; c.a = a; target.color = c; });
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
@@ -61,16 +57,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.color.a;
-                return t =>
-                {
-                    Color c = target.color;
-                    c.a = Lerp(from, endValue, t);
-                    target.color = c;
-                };
-            });
+            return Float(target, duration, endValue, () => target.color.a, a => { Color c = target.color; c.a = a; target.color = c; });
         }
 
         // Transform
@@ -87,50 +74,22 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.localScale.x;
-                return t =>
-                {
-                    Vector3 s = target.localScale;
-                    s.x = Lerp(from, endValue, t);
-                    target.localScale = s;
-                };
-            });
+            return Float(target, duration, endValue, () => target.localScale.x, x => { Vector3 v = target.localScale; v.x = x; target.localScale = v; });
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.localPosition.x;
-                return t =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.x = Snap(Lerp(from, endValue, t), snapping);
-                    target.localPosition = p;
-                };
-            });
+            return Float(target, duration, endValue, () => target.localPosition.x, x => { Vector3 v = target.localPosition; v.x = x; target.localPosition = v; });
         }
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.localPosition.y;
-                return t =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.y = Snap(Lerp(from, endValue, t), snapping);
-                    target.localPosition = p;
-                };
-            });
+            return Float(target, duration, endValue, () => target.localPosition.y, y => { Vector3 v = target.localPosition; v.y = y; target.localPosition = v; });
         }
 
         /// <summary>The stand-in does not shake: it holds the scale for the duration and ends
         /// where it began.</summary>
-        public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1f,
-            int vibrato = 10, float randomness = 90f, bool fadeOut = true)
+        public static Tweener DOShakeScale(this Transform target, float duration, float strength, int vibrato, float randomness, bool fadeOut)
         {
             return Make(target, duration, () =>
             {
@@ -139,34 +98,16 @@ namespace DG.Tweening
             });
         }
 
-        // RectTransform
+        // RectTransform (the scripts never snap)
 
-        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.anchoredPosition.x;
-                return t =>
-                {
-                    Vector2 p = target.anchoredPosition;
-                    p.x = Snap(Lerp(from, endValue, t), snapping);
-                    target.anchoredPosition = p;
-                };
-            });
+            return Float(target, duration, endValue, () => target.anchoredPosition.x, x => { Vector2 v = target.anchoredPosition; v.x = x; target.anchoredPosition = v; });
         }
 
-        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping)
         {
-            return Make(target, duration, () =>
-            {
-                float from = target.anchoredPosition.y;
-                return t =>
-                {
-                    Vector2 p = target.anchoredPosition;
-                    p.y = Snap(Lerp(from, endValue, t), snapping);
-                    target.anchoredPosition = p;
-                };
-            });
+            return Float(target, duration, endValue, () => target.anchoredPosition.y, y => { Vector2 v = target.anchoredPosition; v.y = y; target.anchoredPosition = v; });
         }
     }
 
@@ -179,16 +120,11 @@ namespace DG.Tweening
         }
 
         /// <summary>-1 loops forever (the tween never completes); 0 counts as 1.</summary>
-        public static T SetLoops<T>(this T t, int loops) where T : Tween
-        {
-            t.loops = loops == 0 ? 1 : (loops < 0 ? -1 : loops);
-            return t;
-        }
-
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             t.loopType = loopType;
-            return t.SetLoops(loops);
+            t.loops = loops == 0 ? 1 : (loops < 0 ? -1 : loops);
+            return t;
         }
 
         public static T SetDelay<T>(this T t, float delay) where T : Tween
