@@ -74,7 +74,10 @@ public class ApplicationManager : MonoBehaviour {
 			level = data.level,
 			initialFS = data.restoreFS,
 			restoreLinesFS = data.linesFS,
-			restoreBetFS = data.betFS
+			restoreBetFS = data.betFS,
+			// A round left unfinished is owed restoreFS spins, so it runs as a free-spin round
+			// from its first spin, whatever the balance.
+			lastSpin = new SpinVO { totalFS = data.restoreFS }
 		};
 
 		_isReady = true;

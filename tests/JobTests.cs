@@ -288,7 +288,9 @@ public class JobTests
         Assert.Equal("14", Val(screen, "totalBetTF"));
         Play.Do(game, "click actionButton", "wait 1");
 
-        // Quit in the middle: the next start offers the rest on the same lines and bet.
+        // Quit in the middle: the next start offers the rest on the same lines and bet, and plays
+        // it with the balance below lines × bet, since free spins cost nothing.
+        PlayerPrefs.SetString("EMULATOR_BALANCE", "4");
         game = Play.Start(1, keep: true);
         screen = Play.Do(game, "wait 2.5");
         Assert.Equal("Your free spins are waiting!", Val(screen, "topTF"));
@@ -297,7 +299,7 @@ public class JobTests
         Assert.Equal("2", Val(screen, "betTF"));
         screen = Play.Do(game, "click actionButton", "wait 40");
         Assert.Equal("340", Val(screen, "winSummTF"));           // the whole round's win
-        Assert.Equal("10 334", Val(screen, "balanceTF"));
+        Assert.Equal("264", Val(screen, "balanceTF"));            // 4 + the 260 won after the restart
         screen = Play.Do(game, "click actionButton", "wait 1");
         Assert.Equal("Total bet", Val(screen, "totalBetLabel"));
         Assert.Equal("6", Val(screen, "totalBetTF"));
