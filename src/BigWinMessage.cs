@@ -88,6 +88,9 @@ namespace SolleLor
 				_rectTransform = GetComponent<RectTransform> ();
 			}
 
+			// A hide still scheduled or running from an earlier Play must not hide this banner.
+			CancelInvoke ("Complete");
+			DOTween.Kill (_rectTransform);
 			_rectTransform.anchoredPosition = new Vector2 (_rectTransform.anchoredPosition.x, -280f);
 
 			// The banner slides up from -280 to -130 over 0.5 s.

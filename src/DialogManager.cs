@@ -50,6 +50,13 @@ namespace SolleLor
 		private Image _darkBg;
 
 		/**
+		 * @desc Set while the dark bg fades out after a window closed, until a window opens again
+		 * @ignore
+		 * @memberof DialogManager
+		*/
+		private bool _darkBgHiding;
+
+		/**
 		 * @desc Active popup
 		 * {@see ShowFSPopup}
 		*/
@@ -119,8 +126,8 @@ namespace SolleLor
 		*/
 		public bool HasDialogs ()
 		{
-			// Unity's overloaded null check treats destroyed objects as null. Windows removed with
-			// Destroy therefore stop counting here without the fields being cleared.
+			// A closed window's field is cleared at once. Unity's overloaded null check treats
+			// destroyed objects as null, so windows removed with Destroy stop counting here too.
 			return _dialog != null || _store != null || _popup != null;
 		}
 
@@ -168,16 +175,17 @@ namespace SolleLor
 			}
 
 			//Open dark bg
-			if (!_darkBg.IsActive ())
+			if (!_darkBg.IsActive () || _darkBgHiding)
 			{
 				// Alpha is reset to 0 so the background fades in from transparent to 0.85 over 0.2
-				// s. This only happens when it is hidden, so an already visible background is not
-				// faded again.
+				// s. This only happens when it is hidden or fading out after a closed window, so
+				// a background shown for an open window is not faded again.
 				Color color = _darkBg.color;
 				color.a = 0;
 				_darkBg.color = color;
 				_darkBg.gameObject.SetActive (true);
                 _darkBg.DOFade(0.85f, 0.2f);
+				_darkBgHiding = false;
 			}
 
 			//Create instance and setup vars
@@ -195,9 +203,12 @@ namespace SolleLor
 		*/
 		public void OnCloseStore (ShopWindow store)
 		{
-			// The window is hidden at once, but it and the background are only torn down after the
-			// 0.2 s fade-out finishes.
+			// The window is hidden and stops counting at once, but it and the background are only
+			// torn down after the 0.2 s fade-out finishes, the background only if no window opened
+			// meanwhile.
 			store.gameObject.SetActive (false);
+			_store = null;
+			_darkBgHiding = true;
             store.DarkBg.DOFade(0, 0.2f);
             
             StartCoroutine(OnDarkBgStoreDisappeared(store));
@@ -213,7 +224,10 @@ namespace SolleLor
 			// This wait must match the 0.2 s fade duration, or the background would vanish
 			// mid-fade.
 			yield return new WaitForSeconds (0.2f);
-			store.DarkBg.gameObject.SetActive (false);
+			if (_darkBgHiding)
+			{
+				store.DarkBg.gameObject.SetActive (false);
+			}
 			Destroy (store.gameObject);
 		}
 
@@ -245,13 +259,14 @@ namespace SolleLor
 			}
 
 			//Open dark bg
-			if (!_darkBg.IsActive ())
+			if (!_darkBg.IsActive () || _darkBgHiding)
 			{
 				Color color = _darkBg.color;
 				color.a = 0;
 				_darkBg.color = color;
 				_darkBg.gameObject.SetActive (true);
                 _darkBg.DOFade(0.85f, 0.2f);
+				_darkBgHiding = false;
 			}
 
 			//Create instance according to type
@@ -305,6 +320,8 @@ namespace SolleLor
 		public void OnCloseFSPopup (FreeSpinsPopup popup)
 		{
 			popup.gameObject.SetActive (false);
+			_popup = null;
+			_darkBgHiding = true;
             popup.DarkBg.DOFade(0, 0.2f);
 
             StartCoroutine(OnDarkBgDisappeared(popup));
@@ -318,7 +335,10 @@ namespace SolleLor
 		protected IEnumerator OnDarkBgDisappeared (FreeSpinsPopup popup)
 		{
 			yield return new WaitForSeconds (0.2f);
-			popup.DarkBg.gameObject.SetActive (false);
+			if (_darkBgHiding)
+			{
+				popup.DarkBg.gameObject.SetActive (false);
+			}
 			Destroy (popup.gameObject);
 		}
 
@@ -358,13 +378,14 @@ namespace SolleLor
 			_dialog = Instantiate (dialogPrefab, transform);
 
 			//Open dark bg
-			if (!_darkBg.IsActive ())
+			if (!_darkBg.IsActive () || _darkBgHiding)
 			{
 				Color color = _darkBg.color;
 				color.a = 0;
 				_darkBg.color = color;
 				_darkBg.gameObject.SetActive (true);
                 _darkBg.DOFade(0.85f, 0.2f);
+				_darkBgHiding = false;
 
 				_dialog.gameObject.SetActive (true);
 			}
@@ -428,6 +449,8 @@ namespace SolleLor
 		public void OnCloseDialog (Dialog dialog)
 		{
 			dialog.gameObject.SetActive (false);
+			_dialog = null;
+			_darkBgHiding = true;
             dialog.darkBg.DOFade (0, 0.2f);
             StartCoroutine (OnDarkBgDisappeared (dialog));
 		}
@@ -440,7 +463,10 @@ namespace SolleLor
 		protected IEnumerator OnDarkBgDisappeared (Dialog dialog)
 		{
 			yield return new WaitForSeconds (0.2f);
-			dialog.darkBg.gameObject.SetActive (false);
+			if (_darkBgHiding)
+			{
+				dialog.darkBg.gameObject.SetActive (false);
+			}
 			Destroy (dialog.gameObject);
 		}
 	}

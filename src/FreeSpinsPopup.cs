@@ -90,12 +90,12 @@ namespace SolleLor
 		{
 			for (int i = 0; i < leftStars.Length; i++)
 			{
-				DOTween.Kill (leftStars [i]);
+				DOTween.Kill (leftStars [i].transform);
 			}
 
 			for (int i = 0; i < rightStars.Length; i++)
 			{
-				DOTween.Kill (rightStars [i]);
+				DOTween.Kill (rightStars [i].transform);
 			}
 
 			CancelInvoke ("AnimateStars");

@@ -218,7 +218,7 @@ public class HighlightController : MonoBehaviour
         textF.color = col;
 
         // The first text is the main win: full opacity and a bouncing pulse that loops until the
-        // text is hidden. Later texts are dimmed.
+        // text is hidden, when HideInstantBonusWins kills it. Later texts are dimmed.
         if (_instantBonusShowIndex == 0)
         {
             textF.DOFade(1f, 0.5f);
@@ -265,6 +265,8 @@ public class HighlightController : MonoBehaviour
         {
             if (instantBonusTexts[i] != null)
             {
+                // Stops the first text's endless pulse, so a later bonus starts from a still text.
+                DOTween.Kill(instantBonusTexts[i].transform);
                 instantBonusTexts[i].gameObject.SetActive(false);
             }
         }

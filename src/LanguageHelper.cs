@@ -17,7 +17,7 @@ namespace SolleLor
                 case SystemLanguage.Basque:
                     result = "EU"; break;
                 case SystemLanguage.Belarusian:
-                    result = "BY"; break;
+                    result = "BE"; break;
                 case SystemLanguage.Bulgarian:
                     result = "BG"; break;
                 case SystemLanguage.Catalan:

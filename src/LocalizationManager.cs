@@ -105,7 +105,8 @@ public class LocalizationManager : MonoBehaviour {
 	protected IEnumerator LoadLocalizedText(string locale)
 	{
         // Clearing the dictionary first means GetText returns LOCALIZE_ME for every key while a
-        // load is in progress.
+        // load is in progress, and the manager is not ready until it ends.
+        _isReady = false;
         _localizedText = new Dictionary<string, string>();
         string filePath = Path.Combine(Application.streamingAssetsPath, "localization/"+ locale + ".json");
         string dataAsJson = string.Empty;
@@ -140,8 +141,11 @@ public class LocalizationManager : MonoBehaviour {
 				_localizedText.Add(loadedData.items[i].key, loadedData.items[i].value);
 			}
 			_locale = locale;
-			// OnLocaleChanged is never raised here, so listeners rely on polling IsReady.
 			_isReady = true;
+			if (OnLocaleChanged != null)
+			{
+				OnLocaleChanged();
+			}
 		}
 		else
 		{

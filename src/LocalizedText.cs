@@ -16,7 +16,7 @@ public class LocalizedText : MonoBehaviour {
 	void Start () 
 	{
 		this._textComponent = this.GetComponent <Text>();
-		// This handler is never removed, so it stays subscribed after the object is destroyed.
+		// The handler is removed again in OnDestroy.
 		LocalizationManager.Instance.OnLocaleChanged += SetLocalizedText;
 		if (LocalizationManager.Instance.IsReady())
 		{
@@ -25,6 +25,11 @@ public class LocalizedText : MonoBehaviour {
 			// The loader is asynchronous, so Update polls until the texts are available.
 			_waitingForManager = true;
 		}
+	}
+
+	void OnDestroy()
+	{
+		LocalizationManager.Instance.OnLocaleChanged -= SetLocalizedText;
 	}
 
 	void Update()

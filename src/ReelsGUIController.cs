@@ -189,6 +189,9 @@ namespace SolleLor {
 
 		// анимируем общую ставку
 		public void AnimateTotalBet () {
+			// A pulse still running is completed first, so the new one starts from the plain text.
+			DOTween.Kill (totalBetTF, true);
+			DOTween.Kill (totalBetTF.transform, true);
 			Tween tween01 = totalBetTF.DOColor (Color.yellow, 0.15f).SetLoops (2, LoopType.Yoyo);
 			Tween tween02 = totalBetTF.transform.DOScale (1.25f, 0.15f).SetLoops (2, LoopType.Yoyo);
 		}
@@ -209,6 +212,9 @@ namespace SolleLor {
 
 		// анимируем изменение выигрыша
 		public void AnimateWin () {
+			// A pulse still running is completed first, so the new one starts from the plain text.
+			DOTween.Kill (winTF, true);
+			DOTween.Kill (winTF.transform, true);
 			Tween tween01 = winTF.DOColor (Color.yellow, 0.1f).SetLoops (4, LoopType.Yoyo);
 			Tween tween02 = winTF.transform.DOScale (1.25f, 0.1f).SetLoops (4, LoopType.Yoyo);
 		}
@@ -220,7 +226,8 @@ namespace SolleLor {
 
 		public void AnimateCollectAndRisk () {
 			// Loops forever, so it must be stopped by KillRiskAndCompleteTweens, which also
-			// restores the button scale.
+			// restores the button scale; an earlier loop is stopped first.
+			KillRiskAndCompleteTweens ();
 			_riskTween = riskButton.transform.DOScale (1.05f, 0.3f).SetEase (Ease.InOutQuad).SetLoops (-1, LoopType.Yoyo);
 		}
 

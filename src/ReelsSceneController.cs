@@ -113,7 +113,7 @@ namespace SolleLor
 				guiController.SetBet(_playerData.restoreBetFS);
 				guiController.SetLines(_playerData.restoreLinesFS);
 
-				DialogManager.Instance.ShowFSPopup(DialogManager.FreeSpinsType.FREE_SPINS_REST, _playerData.initialFS, OnFSStart);
+				_fsPopup = DialogManager.Instance.ShowFSPopup(DialogManager.FreeSpinsType.FREE_SPINS_REST, _playerData.initialFS, OnFSStart);
 			}
 		}
 

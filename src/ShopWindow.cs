@@ -236,6 +236,7 @@ public class ShopWindow : MonoBehaviour
         // Once the video is watched it is used up, so the button state is read again and a new
         // cache is requested if none is left.
         smallPack.interactable = AdManager.HasRewardedVideoToShow();
+        SetWatchAddText();
         if (!smallPack.interactable)
         {
             AdManager.CacheRewardedVideo();

@@ -252,6 +252,7 @@ public class JobTests
         screen = Play.Do(game, "click bigButton", "wait 1");
         Assert.Null(Val(screen, "titleTF"));
         Assert.Equal("Add coins", Val(screen, "title"));
+        Assert.DoesNotContain("spinButton on", Play.Buttons(screen));   // the shop's dark background stays
         Assert.Equal("5 000", Val(screen, "mediumAmountTF"));
 
         screen = Play.Do(game, "click closeButton", "wait 1", "click spinButton", "wait 1");
@@ -297,7 +298,7 @@ public class JobTests
         Assert.Equal("13", Val(screen, "fsAmountTF"));
         Assert.Equal("3", Val(screen, "linesTF"));
         Assert.Equal("2", Val(screen, "betTF"));
-        screen = Play.Do(game, "click actionButton", "wait 40");
+        screen = Play.Do(game, "key space", "wait 40");
         Assert.Equal("340", Val(screen, "winSummTF"));           // the whole round's win
         Assert.Equal("264", Val(screen, "balanceTF"));            // 4 + the 260 won after the restart
         screen = Play.Do(game, "click actionButton", "wait 1");
@@ -323,6 +324,10 @@ public class JobTests
         Assert.Equal("105", Val(screen, "instantBonusText2"));
         screen = Play.Do(game, "wait 3", "click spinButton", "show");
         Assert.Equal("10 087", Val(screen, "balanceTF"));
+        Transform prize = Engine.Objects.Single(o => o.name == "instantBonusText0").transform;
+        Vector3 scale = prize.localScale;
+        game.Do("wait 0.3");
+        Assert.Equal(scale, prize.localScale);                  // its pulse stopped when it was hidden
     }
 
     [Fact]
@@ -431,7 +436,9 @@ public class JobTests
         Assert.Null(Val(screen, "titleTF"));
         Assert.False(game.Quit);
 
-        Play.Do(game, "key escape", "wait 0.5", "click redButton");
+        screen = Play.Do(game, "key escape", "key escape", "wait 0.1", "key escape", "wait 0.5");
+        Assert.Equal("EXIT", Val(screen, "titleTF"));           // asked again while the last one fades
+        Play.Do(game, "click redButton");
         Assert.True(game.Quit);
     }
 

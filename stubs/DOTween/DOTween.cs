@@ -21,14 +21,17 @@ namespace DG.Tweening
             return s;
         }
 
-        /// <summary>Kills every running tween whose target is the given object; returns how many.</summary>
-        public static int Kill(object target)
+        /// <summary>Kills every running tween whose target is the given object, with complete
+        /// first jumping it to its end (an endless loop just stops); returns how many.</summary>
+        public static int Kill(object target, bool complete = false)
         {
             int count = 0;
-            foreach (Tween t in _running)
+            foreach (Tween t in _running.ToArray())
             {
                 if (!t.nested && !t.killed && !t.done && t.target != null && ReferenceEquals(t.target, target))
                 {
+                    if (complete && t.loops >= 0)
+                        t.Step(float.PositiveInfinity);
                     t.killed = true;
                     count++;
                 }
