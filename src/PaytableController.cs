@@ -232,8 +232,7 @@ namespace SolleLor
 		{
 			titleTF.text = LocalizationManager.Instance.GetText (PAGES_TITLES[_curPage]).ToUpper();
 			prevPageButton.interactable = !_isMoving && _curPage > 0;
-			// 3 is the last page index (TOTAL_PAGES - 1).
-			nextPageButton.interactable = !_isMoving && _curPage < 3;
+			nextPageButton.interactable = !_isMoving && _curPage < TOTAL_PAGES - 1;
 
 			for (int i = 0; i < pageMarkers.Length; i++)
 			{

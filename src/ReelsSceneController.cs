@@ -58,7 +58,7 @@ namespace SolleLor
 
 			// Shrinks the machine on screens narrower than 16:9 and never enlarges it; at a 4:3
 			// aspect the scale is 1.333 / 1.778 = 0.75.
-			float scale = CameraManager.Instance.MainCamera.aspect / (16f / 9f);
+			float scale = CameraManager.Instance.MainCamera.aspect / Machine.REF_RATIO;
 			if (scale > 1f)
 			{
 				scale = 1f;
@@ -86,7 +86,7 @@ namespace SolleLor
 			guiController.SetTotalBet(_automatData.CurBet * _automatData.curLines);
 			guiController.SetBetButtonsAvailability(_automatData.HasLessBet(), _automatData.HasMoreBet());
 
-			guiController.SetState("State.Idle", false);
+			guiController.SetState(ReelsGuiController.STATE_IDLE, false);
 			guiController.SetWinLabel(LocalizationManager.Instance.GetText("last_win"));
 			guiController.SetWin(_automatData.lastWin, 1);
 
@@ -195,7 +195,7 @@ namespace SolleLor
 		{
 			// Any request arriving while reels move or the GUI is disabled is dropped, so repeated
 			// taps cannot start overlapping spins.
-			if (_machine.IsSpinning || _machine.IsStopping || guiController.GetState() == "State.Disable")
+			if (_machine.IsSpinning || _machine.IsStopping || guiController.GetState() == ReelsGuiController.STATE_DISABLE)
 			{
 				return;
 			}
@@ -252,12 +252,12 @@ namespace SolleLor
 				if (_playerData.lastSpin.totalFS <= 0 || _playerData.lastSpin.playedFS >= _playerData.lastSpin.totalFS)
 				{
 					DialogManager.Instance.ShowDialog(DialogManager.DialogType.NOT_ENOUGHT_MONEY, BalancePanel.OnStore);
-					guiController.SetState("State.Idle", false);
+					guiController.SetState(ReelsGuiController.STATE_IDLE, false);
 					return;
 				}
 			}
 
-			guiController.SetState("State.SpinningNoStop", false);
+			guiController.SetState(ReelsGuiController.STATE_SPINNING_NO_STOP, false);
 
 			AudioManager.Instance.StopGameplaySFXes();
 
@@ -314,7 +314,7 @@ namespace SolleLor
 				AudioManager.Instance.PlayButtonTap();
 			}
 
-			guiController.SetState("State.Stopping", false);
+			guiController.SetState(ReelsGuiController.STATE_STOPPING, false);
 
 			_machine.StopSpin();
 
@@ -335,7 +335,7 @@ namespace SolleLor
 		{
 			highlightController.Complete();
 			highlightController.CompleteInstantBonus();
-			guiController.SetState("State.Idle", false);
+			guiController.SetState(ReelsGuiController.STATE_IDLE, false);
 			guiController.SetWinLabel(LocalizationManager.Instance.GetText("last_win"));
 			_automatData.lastWin = _playerData.lastSpin.totalWin;
 			guiController.SetWin(_playerData.lastSpin.totalWin, IsFreeSpinsRunning() ? _automatData.fsMultiplier : 1);
@@ -571,17 +571,17 @@ namespace SolleLor
 
 		protected void OnSpinResult(SpinVO data)
 		{
-			if (data.error == "Error.NotEnoughMoney")
+			if (data.error == ServerManager.ERROR_NOT_ENOUGH_MONEY)
 			{
 				DialogManager.Instance.ShowDialog(DialogManager.DialogType.NOT_ENOUGHT_MONEY, BalancePanel.OnStore);
 				_machine.Reset();
 				_machine.SetSymbols(PreferencesManager.Instance.GetReelsSymbols());
-				guiController.SetState("State.Idle", false);
+				guiController.SetState(ReelsGuiController.STATE_IDLE, false);
 				guiController.SetBalance(data.balance);
 				return;
 			}
 
-			guiController.SetState("State.SpinningCanStop", false);
+			guiController.SetState(ReelsGuiController.STATE_SPINNING_CAN_STOP, false);
 
 			// Deducts the stake locally only for paid spins; free spins leave the shown balance
 			// unchanged. The real balance is stored at the end.
@@ -647,7 +647,7 @@ namespace SolleLor
 				}
 				else
 				{
-					guiController.SetState(HasInstantBonus() ? "State.ShowWinBeforeInstantBonus" : "State.ShowWin", false);
+					guiController.SetState(HasInstantBonus() ? ReelsGuiController.STATE_SHOW_WIN_BEFORE_INSTANT_BONUS : ReelsGuiController.STATE_SHOW_WIN, false);
 					// The instant-bonus part is left out of the shown line win and added when the
 					// bonus is revealed; with bonus 3, bet 2 and 10 lines that is 60, times the
 					// multiplier during free spins.
@@ -674,7 +674,7 @@ namespace SolleLor
 			}
 			else
 			{
-				guiController.SetState("State.Idle", false);
+				guiController.SetState(ReelsGuiController.STATE_IDLE, false);
 				
 				if (_playerData.lastSpin.addFS > 0)
 				{
@@ -729,7 +729,7 @@ namespace SolleLor
 
 		protected void ShowInstantBonus()
 		{
-			guiController.SetState("State.Disable", false);
+			guiController.SetState(ReelsGuiController.STATE_DISABLE, false);
 			_machine.HighlightInstantBonus(_automatData.instantBonus);
 			bigWinPopup.SetText(LocalizationManager.Instance.GetText("choose_instant_bonus"));
 			bigWinPopup.Play(false, false);
@@ -753,7 +753,7 @@ namespace SolleLor
 
 		protected void EnableGuiAfterInstantBonus()
 		{
-			guiController.SetState(IsFreeSpinsRunning() ? "State.Idle" : "State.ShowWin", false);
+			guiController.SetState(IsFreeSpinsRunning() ? ReelsGuiController.STATE_IDLE : ReelsGuiController.STATE_SHOW_WIN, false);
 			guiController.SetSpinTF(LocalizationManager.Instance.GetText("spin").ToUpper());
 		}
 

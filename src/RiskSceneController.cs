@@ -134,10 +134,10 @@ namespace SolleLor {
 			guiController.ShowChoice(kind);
 			var riskKind = string.Empty;
 			// Codes 1-4 ask for the suit gamble, 5-6 for the colour gamble.
-			if(kind < 5) {
-				riskKind = "risk_x4";
-			} else if(kind < 7) {
-				riskKind = "risk_x2";
+			if(kind < RiskGuiController.CHOICE_RED) {
+				riskKind = ServerManager.RISK_X4;
+			} else if(kind <= RiskGuiController.CHOICE_BLACK) {
+				riskKind = ServerManager.RISK_X2;
 			}
 			// Subscribed per request and removed in OnRiskResult, so one answer is handled once
 			// per choice.

@@ -329,7 +329,7 @@ namespace SolleLor
                 balance  = balance,
                 totalWin = riskBalance,
                 round    = riskRound,
-                complete = (riskBalance == 0 || riskRound == 5)
+                complete = (riskBalance == 0 || riskRound == config.maxRiskRounds)
             };
 
             PlayerPrefs.SetString(EMULATOR_BALANCE, balance.ToString());

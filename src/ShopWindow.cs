@@ -67,11 +67,11 @@ public class ShopWindow : MonoBehaviour
         col.a = 0f;
         boughtFailed.color = col;
         title.text = LocalizationManager.Instance.GetText("add_funds");
-        smallAmountTF.text = Numbers.SplitNumberBy3Digits(1000L);
-        mediumAmountTF.text = Numbers.SplitNumberBy3Digits(5000L);
-        bigAmountTF.text = Numbers.SplitNumberBy3Digits(15000L);
-        hugeAmountTF.text = Numbers.SplitNumberBy3Digits(50000L);
-        giantAmountTF.text = Numbers.SplitNumberBy3Digits(500000L);
+        smallAmountTF.text = Numbers.SplitNumberBy3Digits(AndroidPuchase.SmallPackCoinsAmount);
+        mediumAmountTF.text = Numbers.SplitNumberBy3Digits(AndroidPuchase.MediumPackCoinsAmount);
+        bigAmountTF.text = Numbers.SplitNumberBy3Digits(AndroidPuchase.BigPackCoinsAmount);
+        hugeAmountTF.text = Numbers.SplitNumberBy3Digits(AndroidPuchase.HugePackCoinsAmount);
+        giantAmountTF.text = Numbers.SplitNumberBy3Digits(AndroidPuchase.GiantPackCoinsAmount);
 
         smallPriceTF.text = LocalizationManager.Instance.GetText("free");
         // Until the store is initialized, the two IAP buttons show fixed prices and stay
