@@ -19,8 +19,8 @@ namespace SolleLor {
         public float SpinTime { get; set; }
         public float SpinAutoTime { get; set; }
         public bool IsAuto { get; set; }
-        public bool IsStopping { get { return _isStopping; } private set { } }
-        public bool HasResult { get { return _hasResult; } private set { } }
+        public bool IsStopping { get { return _isStopping; } }
+        public bool HasResult { get { return _hasResult; } }
         public bool IsSpinning {
             get {
                 for (int i = 0; i < _reels.Length; i++)

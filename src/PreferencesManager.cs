@@ -50,7 +50,7 @@ public class PreferencesManager : MonoBehaviour {
 
 	public bool IsMusicOn()
 	{
-		return PlayerPrefs.GetInt(MUSIC_ON, 1) == 1 ? true : false;
+		return PlayerPrefs.GetInt(MUSIC_ON, 1) == 1;
 	}
 
 	public void SetMusicOn(bool val)
@@ -60,7 +60,7 @@ public class PreferencesManager : MonoBehaviour {
 
 	public bool IsSoundOn()
 	{
-		return PlayerPrefs.GetInt(SOUND_ON, 1) == 1 ? true : false;
+		return PlayerPrefs.GetInt(SOUND_ON, 1) == 1;
 	}
 
 	public void SetSoundOn(bool val)

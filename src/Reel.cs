@@ -170,7 +170,7 @@ namespace SolleLor
             uint[] result = new uint[SymbolsAmount];
             for (int i = 0; i < SymbolsAmount; i++)
             {
-                result[i] = _symbols[i + 1].GetComponent<Symbol>().id;
+                result[i] = _symbols[i + 1].id;
             }
             return result;
         }
@@ -180,7 +180,7 @@ namespace SolleLor
             Symbol[] result = new Symbol[SymbolsAmount];
             for (int i = 0; i < SymbolsAmount; i++)
             {
-                result[i] = _symbols[i + 1].GetComponent<Symbol>();
+                result[i] = _symbols[i + 1];
             }
             return result;
         }
@@ -248,8 +248,7 @@ namespace SolleLor
 
         public float HighlightSymbol(int index)
         {                     
-            float timeToAwait = _symbols[index + 1].Highlight();                        
-            return timeToAwait;
+            return _symbols[index + 1].Highlight();
         }
 
         public float HighlightScatter(int index)
@@ -300,7 +299,7 @@ namespace SolleLor
             {
                 throw new Exception("Reel.CreateSymbol: No available symbol in _symbolPrefabs for " + id);
             }
-            Symbol symbol = Instantiate(_symbolPrefabs[id], Vector3.zero, Quaternion.identity) as Symbol;
+            Symbol symbol = Instantiate(_symbolPrefabs[id], Vector3.zero, Quaternion.identity);
             symbol.transform.SetParent(gameObject.transform);
             symbol.transform.localScale = gameObject.transform.localScale;            
 

@@ -192,8 +192,8 @@ namespace SolleLor {
 			// A pulse still running is completed first, so the new one starts from the plain text.
 			DOTween.Kill (totalBetTF, true);
 			DOTween.Kill (totalBetTF.transform, true);
-			Tween tween01 = totalBetTF.DOColor (Color.yellow, 0.15f).SetLoops (2, LoopType.Yoyo);
-			Tween tween02 = totalBetTF.transform.DOScale (1.25f, 0.15f).SetLoops (2, LoopType.Yoyo);
+			totalBetTF.DOColor (Color.yellow, 0.15f).SetLoops (2, LoopType.Yoyo);
+			totalBetTF.transform.DOScale (1.25f, 0.15f).SetLoops (2, LoopType.Yoyo);
 		}
 		
 		public void SetTotalBetLabel (string val) {
@@ -215,8 +215,8 @@ namespace SolleLor {
 			// A pulse still running is completed first, so the new one starts from the plain text.
 			DOTween.Kill (winTF, true);
 			DOTween.Kill (winTF.transform, true);
-			Tween tween01 = winTF.DOColor (Color.yellow, 0.1f).SetLoops (4, LoopType.Yoyo);
-			Tween tween02 = winTF.transform.DOScale (1.25f, 0.1f).SetLoops (4, LoopType.Yoyo);
+			winTF.DOColor (Color.yellow, 0.1f).SetLoops (4, LoopType.Yoyo);
+			winTF.transform.DOScale (1.25f, 0.1f).SetLoops (4, LoopType.Yoyo);
 		}
 		
 		// выставляем текст кнопки спина

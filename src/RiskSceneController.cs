@@ -1,4 +1,3 @@
-using SolleLor;
 using UnityEngine;
 
 namespace SolleLor {

@@ -27,7 +27,6 @@ namespace SolleLor {
 
         public static ServerManager Instance {
             get { return instance; }
-            private set { }
         }
 
         private void Awake()

@@ -129,7 +129,7 @@ public class ShopWindow : MonoBehaviour
         AndroidPuchase.Instance.PurchaseSuccess += OnBoughtSuccess;
 
         // The success panel stays hidden until ShowBoughtSuccess scales it up from 0.01.
-        successPanel.gameObject.SetActive(false);
+        successPanel.SetActive(false);
     }
 
     void OnDestroy()
@@ -250,10 +250,10 @@ public class ShopWindow : MonoBehaviour
 
     private void ShowBoughtSuccess(int val)
     {
-        successPanel.gameObject.SetActive(true);
+        successPanel.SetActive(true);
         // Scaling from 0.01 to 1.1 makes the panel pop in. The text and coin fade in while it
         // grows.
-        successPanel.gameObject.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+        successPanel.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
         successTF.text = "+" + Numbers.SplitNumberBy3Digits(val);
         var sq = DOTween.Sequence();
         sq.Append(successPanel.transform.DOScale(1.1f, 0.5f).SetEase(Ease.OutQuad));
