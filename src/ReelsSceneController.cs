@@ -651,12 +651,12 @@ namespace SolleLor
 					// The instant-bonus part is left out of the shown line win and added when the
 					// bonus is revealed; with bonus 3, bet 2 and 10 lines that is 60, times the
 					// multiplier during free spins.
-					long instantBonusBonus = HasInstantBonus() ? _playerData.lastSpin.instantBonus[0] * _playerData.lastSpin.bet * _playerData.lastSpin.lines : 0;
+					long instantBonusWin = HasInstantBonus() ? _playerData.lastSpin.instantBonus[0] * _playerData.lastSpin.bet * _playerData.lastSpin.lines : 0;
 					if (IsFreeSpinsRunning())
 					{
-						instantBonusBonus *= _automatData.fsMultiplier;
+						instantBonusWin *= _automatData.fsMultiplier;
 					}
-					guiController.SetWin(_playerData.lastSpin.totalWin - instantBonusBonus, IsFreeSpinsRunning() ? _automatData.fsMultiplier : 1);
+					guiController.SetWin(_playerData.lastSpin.totalWin - instantBonusWin, IsFreeSpinsRunning() ? _automatData.fsMultiplier : 1);
 					guiController.AnimateWin();
 					guiController.SetWinLabel(LocalizationManager.Instance.GetText("win"));
 

@@ -404,11 +404,11 @@ namespace SolleLor
 			// The tiers are walked from the top of the range down, so the first weight, 100, owns
 			// the highest slice and maps to the smallest prize, 15.
 			float chance = UnityEngine.Random.Range(0, chancesSum);
-            float delta1 = chancesSum;
+            float tierLowerBound = chancesSum;
 			for (int i = 0; i < config.ibTiers.Length; i++)
 			{
-				delta1 -= config.ibTiers[i];
-                if (chance >= delta1)
+				tierLowerBound -= config.ibTiers[i];
+                if (chance >= tierLowerBound)
                 {
                     results[0] = config.ibWins[i];
                     break;
